@@ -61,14 +61,12 @@ namespace nsoftware.IPWorks
             IList<IMessageSummary> messages = folder.Fetch(0, -1, MessageSummaryItems.UniqueId | MessageSummaryItems.BodyStructure);
             System.Func<IMessageSummary, uint> number = m => UIDMode ? m.UniqueId.Id : (uint)m.Index + 1;
             uint top = messages.Select(number).DefaultIfEmpty(0u).Max();
-            foreach (IMessageSummary message in messages)
+            uint[][] ranges = MessageSet.Split(',').Select(item => item.Split(':').Select(e => e == "*" ? top : uint.Parse(e)).ToArray()).ToArray();
+            foreach (IMessageSummary message in messages.Where(m => ranges.Any(ends => number(m) >= ends.Min() && number(m) <= ends.Max())))
             {
-                if (MessageSet.Split(',').Select(item => item.Split(':').Select(e => e == "*" ? top : uint.Parse(e))).Any(ends => number(message) >= ends.Min() && number(message) <= ends.Max()))
+                foreach (BodyPartBasic body in message.BodyParts)
                 {
-                    foreach (BodyPartBasic body in message.BodyParts)
-                    {
-                        MessageParts.Add(new MessagePart { Id = message.UniqueId + "." + body.PartSpecifier, Filename = body.FileName ?? string.Empty, Uid = message.UniqueId, Body = body });
-                    }
+                    MessageParts.Add(new MessagePart { Id = message.UniqueId + "." + body.PartSpecifier, Filename = body.FileName ?? string.Empty, Uid = message.UniqueId, Body = body });
                 }
             }
         }
