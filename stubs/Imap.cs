@@ -10,7 +10,7 @@ namespace nsoftware.IPWorks
     using MailKit.Security;
 
     /// <summary>
-    /// each the value of the SecureSocketOptions that does it
+    /// the same values as MailKit's SecureSocketOptions, which Connect casts them to
     /// </summary>
     public enum ImapSSLStartModes
     {
